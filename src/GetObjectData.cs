@@ -296,10 +296,7 @@ namespace SharePointOTF
                             }
                             catch (Exception)
                             {
-                                // The status comes from the OCR detail object, which may still be
-                                // true when the exception came from elsewhere. Only the message is
-                                // forced to the fixed failure text.
-                                ObjErrorDetails.bIsSuccess = ObjErrorDetail.bIsSuccess;
+                                ObjErrorDetails.bIsSuccess = false;
                                 ObjErrorDetails.strErrorMessage = "File can not be Processed.";
                             }
                         }
@@ -448,10 +445,10 @@ namespace SharePointOTF
                 {
                     using (System.IO.Stream Ss = new System.IO.MemoryStream(afile.Bytes))
                     {
-                        // strValue2 is shared across all attachments and passed by ref. Each call
-                        // assigns or appends to it, and its current value is added to
-                        // strAttachment after every attachment.
-                        GetItemContentSP(afile.Extension, Ss, ref ObjErrorDetails, ref strValue2, ItemData, Ms);
+                        // Each attachment starts from an empty strValue2, because some parsers
+                        // append to it. Its value is added to strAttachment after every attachment.
+                        strValue2 = string.Empty;
+                        GetItemContentSP(afile.Extension, Ss, ref ObjErrorDetails, ref strValue2, ItemData, Ms, m_bOCREnable);
                         strAttachment = strAttachment + "\n\n" + strValue2;
                     }
                 }
@@ -504,7 +501,7 @@ namespace SharePointOTF
         
 
         /// <summary>
-        /// Reads an .xlsx or .xlsm package. Numeric cells come from the first worksheet and all
+        /// Reads an .xlsx or .xlsm package. Numeric cells come from every worksheet and all
         /// string text comes from loc, normally xl/sharedStrings.xml. Text is appended to
         /// strReturnValue, so text already passed in is kept.
         /// </summary>
@@ -548,10 +545,6 @@ namespace SharePointOTF
                                 stream.Dispose();
                                 stream = null;
                             }
-                            // This break stops after the first worksheet entry in archive order.
-                            // Values from any later sheet are not read, while shared strings cover
-                            // text from every sheet.
-                            break;
 
                         }
                     }
@@ -1471,6 +1464,7 @@ namespace SharePointOTF
                 OCRFileExtention.Add(".wks");
                 OCRFileExtention.Add(".wps");
                 OCRFileExtention.Add(".wpd");
+                OCRFileExtention.Add(".one");
             }
             catch (Exception ex)
             {
