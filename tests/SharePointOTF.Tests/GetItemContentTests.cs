@@ -188,7 +188,7 @@ namespace SharePointOTF.Tests
             Assert.True(Scan(".pdf", Pdf("Scanned attachment", png), out text, ocr: true).bIsSuccess);
             Assert.True(text.IndexOf("HELLO SCANNER") > text.IndexOf("Scanned attachment"));
 
-            byte[] note = Encoding.Unicode.GetBytes("Whiteboard photo").Concat(Store(png)).ToArray();
+            byte[] note = Encoding.Unicode.GetBytes("Whiteboard photo").Concat(Store(Docx("Attached letter"))).Concat(Store(png)).ToArray();
             Assert.True(Scan(".one", note, out text, ocr: true).bIsSuccess);
             Assert.True(text.IndexOf("HELLO SCANNER") > text.IndexOf("Whiteboard photo"));
         }
