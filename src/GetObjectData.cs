@@ -105,6 +105,7 @@ namespace SharePointOTF
                     if (strItemExtention == ".ppt")
                     {
                         {
+                            string FullFileName = null;
                             try
                             {
                                 string ErrorMessage = string.Empty;
@@ -114,7 +115,7 @@ namespace SharePointOTF
                                 // reader can still pick a handler by extension.
                                 string FileName = Path.GetRandomFileName().Replace(".", "") + strItemExtention;
                                 SaveStreamAsFile(TempFilePath, stream, FileName);
-                                string FullFileName = TempFilePath + @"\" + FileName;
+                                FullFileName = TempFilePath + @"\" + FileName;
                                 // The IFilter reader needs a file on disk, which is why the stream
                                 // was saved first. Read errors come back in ErrorMessage and not
                                 // as exceptions.
@@ -172,18 +173,19 @@ namespace SharePointOTF
                                     ObjErrorDetails.bIsSuccess = false;
                                     ObjErrorDetails.strErrorMessage = ErrorMessage;
                                 }
-                                // The temp file is removed only on this path. If an exception is
-                                // thrown between saving and here, the file stays in the TempFile
-                                // folder.
-                                if (System.IO.File.Exists(FullFileName))
-                                {
-                                    System.IO.File.Delete(FullFileName);
-                                }
                             }
                             catch (Exception ex)
                             {
                                 ObjErrorDetails.bIsSuccess = false;
                                 ObjErrorDetails.strErrorMessage = ex.Message;
+                            }
+                            finally
+                            {
+                                // The temp file is removed on the failure path as well.
+                                if (System.IO.File.Exists(FullFileName))
+                                {
+                                    System.IO.File.Delete(FullFileName);
+                                }
                             }
                         }
                     }
@@ -436,7 +438,8 @@ namespace SharePointOTF
             Aspose.Note.Document one = new Aspose.Note.Document(MemoryStream);
             strItemData = one.GetText();
             // Files attached inside the notebook are extracted one by one and sent back through
-            // GetItemContentSP by their own extension. A nested notebook recurses the same way.
+            // GetItemContentSP by their own extension, with a copy of their own bytes for OCR. A
+            // nested notebook recurses the same way.
             var files = one.GetChildNodes<Aspose.Note.AttachedFile>();
 
             if (files.Count > 0)
@@ -448,7 +451,7 @@ namespace SharePointOTF
                         // Each attachment starts from an empty strValue2, because some parsers
                         // append to it. Its value is added to strAttachment after every attachment.
                         strValue2 = string.Empty;
-                        GetItemContentSP(afile.Extension, Ss, ref ObjErrorDetails, ref strValue2, ItemData, Ms, m_bOCREnable);
+                        GetItemContentSP(afile.Extension, Ss, ref ObjErrorDetails, ref strValue2, ItemData, new System.IO.MemoryStream(afile.Bytes), m_bOCREnable);
                         strAttachment = strAttachment + "\n\n" + strValue2;
                     }
                 }
@@ -914,9 +917,10 @@ namespace SharePointOTF
                 {
                     MemoryStream ms = new MemoryStream();
                     stream.CopyTo(ms);
-                    // The bytes are decoded with the system ANSI code page. The XML declaration
-                    // and any byte-order mark are not used to pick the encoding.
-                    strItemData = Encoding.Default.GetString(ms.ToArray());
+                    // The bytes are decoded as UTF-8, the XML default, unless a byte-order mark
+                    // names another Unicode encoding. The XML declaration is not read.
+                    ms.Position = 0;
+                    strItemData = new StreamReader(ms, Encoding.UTF8, true).ReadToEnd();
                     stream.Dispose();
                     ms.Dispose();
                 }
@@ -1259,6 +1263,7 @@ namespace SharePointOTF
             }
             catch (Exception)
             {
+                throw;
             }
             System.GC.Collect();
         }

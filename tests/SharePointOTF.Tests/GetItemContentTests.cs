@@ -119,6 +119,8 @@ namespace SharePointOTF.Tests
             string text;
             Scan(".xml", Encoding.ASCII.GetBytes("<order id=\"7\">Widgets</order>"), out text);
             Assert.Equal("<order id=\"7\">Widgets</order>", text);
+            Scan(".xml", Encoding.UTF8.GetPreamble().Concat(Encoding.UTF8.GetBytes("<kunde>Gr\u00fc\u00dfe</kunde>")).ToArray(), out text);
+            Assert.Equal("<kunde>Gr\u00fc\u00dfe</kunde>", text);
             Scan(".doc", Encoding.ASCII.GetBytes("Legacy memo"), out text);
             Assert.StartsWith("Legacy memo", text);
             Assert.True(Scan(".csv", Encoding.ASCII.GetBytes("name,amount\nbob,5"), out text).bIsSuccess);
@@ -188,8 +190,11 @@ namespace SharePointOTF.Tests
             Assert.True(Scan(".pdf", Pdf("Scanned attachment", png), out text, ocr: true).bIsSuccess);
             Assert.True(text.IndexOf("HELLO SCANNER") > text.IndexOf("Scanned attachment"));
 
-            byte[] note = Encoding.Unicode.GetBytes("Whiteboard photo").Concat(Store(Docx("Attached letter"))).Concat(Store(png)).ToArray();
+            // An attachment's pictures are read from its own bytes, and the note's picture once.
+            byte[] note = Encoding.Unicode.GetBytes("Whiteboard photo").Concat(Store(Docx("Attached letter", "word/media/image1.png", Png("ATTACHED SCAN")))).Concat(Store(png)).ToArray();
             Assert.True(Scan(".one", note, out text, ocr: true).bIsSuccess);
+            Assert.Contains("ATTACHED SCAN", text);
+            Assert.Single(text.Split(new[] { "HELLO SCANNER" }, StringSplitOptions.None).Skip(1));
             Assert.True(text.IndexOf("HELLO SCANNER") > text.IndexOf("Whiteboard photo"));
         }
 
