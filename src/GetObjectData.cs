@@ -527,22 +527,22 @@ namespace SharePointOTF
                         using (XmlTextReader xr = new XmlTextReader(stream))
                         {
                             xr.DtdProcessing = DtdProcessing.Ignore;
-                            XDocument ss = XDocument.Load(xr, LoadOptions.SetBaseUri);
-                            var ns = ss.Root.Name.Namespace;
+                            XDocument sheetXml = XDocument.Load(xr, LoadOptions.SetBaseUri);
+                            var ns = sheetXml.Root.Name.Namespace;
 
                             // A value element is kept only when its cell has no "t" attribute.
                             // Shared-string cells carry t="s" and their value is an index, not
                             // text. Their text is instead read from the shared-strings part
                             // further down, so numbers come from the sheet and strings come from
                             // sharedStrings.
-                            IEnumerable<string> strContentdatas2 = from x in ss.Descendants(ns + "v")
+                            IEnumerable<string> cellValues = from x in sheetXml.Descendants(ns + "v")
                                                                    where x.Parent.Attribute("t") == null
                                                                    select Environment.NewLine + x.Value;
 
                             // Each item already starts with NewLine and is then joined with
                             // NewLine, so items end up separated by two line breaks. For example,
                             // the values 5 and 7 give " \r\n5\r\n\r\n7" after the leading space.
-                            strReturnValue = strReturnValue + " " + string.Join(Environment.NewLine, strContentdatas2.Select(p => p.ToString()).ToArray());
+                            strReturnValue = strReturnValue + " " + string.Join(Environment.NewLine, cellValues);
                             if (stream != null)
                             {
                                 stream.Dispose();
@@ -570,10 +570,10 @@ namespace SharePointOTF
 
                             // Every "t" element is taken, including rich-text runs and phonetic
                             // runs, so one cell's text can show up as several pieces.
-                            IEnumerable<string> strContentdatas4 = from x in xlSharedString.Descendants(ns + "t")
+                            IEnumerable<string> sharedStrings = from x in xlSharedString.Descendants(ns + "t")
                                                                    select Environment.NewLine + x.Value;
 
-                            strReturnValue = strReturnValue + " " + string.Join(Environment.NewLine, strContentdatas4.Select(p => p.ToString()).ToArray());
+                            strReturnValue = strReturnValue + " " + string.Join(Environment.NewLine, sharedStrings);
 
 
                             if (stream2 != null)
@@ -651,14 +651,14 @@ namespace SharePointOTF
                     XmlTextReader xr2 = new XmlTextReader(stream2);
                     xr2.DtdProcessing = DtdProcessing.Ignore;
                     {
-                        XDocument xlSharedString = XDocument.Load(xr2, LoadOptions.SetBaseUri);
-                        var ns = xlSharedString.Root.Name.Namespace;
+                        XDocument sheetXml = XDocument.Load(xr2, LoadOptions.SetBaseUri);
+                        var ns = sheetXml.Root.Name.Namespace;
 
-                        IEnumerable<string> strContentdatas2 = from x in xlSharedString.Descendants(ns + "v")
+                        IEnumerable<string> cellValues = from x in sheetXml.Descendants(ns + "v")
                                                                where x.Parent.Attribute("t") == null
                                                                select Environment.NewLine + x.Value;
 
-                        strItemData = string.Join(Environment.NewLine, strContentdatas2.Select(p => p.ToString()).ToArray());
+                        strItemData = string.Join(Environment.NewLine, cellValues);
                     }
                     stream2.Dispose();
                     xr2.Dispose();
@@ -680,10 +680,10 @@ namespace SharePointOTF
                             XDocument xlSharedString = XDocument.Load(xr2, LoadOptions.SetBaseUri);
                             var ns = xlSharedString.Root.Name.Namespace;
 
-                            IEnumerable<string> strContentdatas4 = from x in xlSharedString.Descendants(ns + "t")
+                            IEnumerable<string> sharedStrings = from x in xlSharedString.Descendants(ns + "t")
                                                                    select Environment.NewLine + x.Value;
 
-                            string strBasicValue = string.Join(Environment.NewLine, strContentdatas4.Select(p => p.ToString()).ToArray());
+                            string strBasicValue = string.Join(Environment.NewLine, sharedStrings);
                             strItemData = strItemData + " " + strBasicValue;
 
                         }
@@ -758,19 +758,19 @@ namespace SharePointOTF
                     Stream stream2 = entry.Open();
                     XmlTextReader xr2 = new XmlTextReader(stream2);
                     xr2.DtdProcessing = DtdProcessing.Ignore;
-                    XDocument xlSharedString = XDocument.Load(xr2, LoadOptions.SetBaseUri);
+                    XDocument slideXml = XDocument.Load(xr2, LoadOptions.SetBaseUri);
 
-                    string xmlContent = xlSharedString.Root.Value;
+                    string xmlContent = slideXml.Root.Value;
                     // Slide text runs are a:t elements in the DrawingML namespace and not in the
                     // slide's root namespace, so the namespace is set explicitly.
                     XNamespace xmlns = @"http://schemas.openxmlformats.org/drawingml/2006/main";
 
-                    IEnumerable<string> strContentdatas = from x in xlSharedString.Descendants(xmlns + "t")
+                    IEnumerable<string> textRuns = from x in slideXml.Descendants(xmlns + "t")
                                                           select Environment.NewLine + x.Value;
 
                     // Slides are concatenated with no separator between them. Each slide's text
                     // still starts with a NewLine from the select.
-                    strItemData = strItemData + string.Join(Environment.NewLine, strContentdatas.Select(p => p.ToString()).ToArray());
+                    strItemData = strItemData + string.Join(Environment.NewLine, textRuns);
                     stream2.Dispose();
                     xr2.Dispose();
 
@@ -849,13 +849,13 @@ namespace SharePointOTF
                     XmlTextReader xr2 = new XmlTextReader(stream);
                     xr2.DtdProcessing = DtdProcessing.Ignore;
 
-                    XDocument xlSharedString = XDocument.Load(xr2, LoadOptions.SetBaseUri);
+                    XDocument contentXml = XDocument.Load(xr2, LoadOptions.SetBaseUri);
                     XNamespace ns = @"urn:oasis:names:tc:opendocument:xmlns:text:1.0";
-                    IEnumerable<string> strConteList = from x in xlSharedString.Descendants(ns + "p")
+                    IEnumerable<string> paragraphs = from x in contentXml.Descendants(ns + "p")
                                                        select Environment.NewLine + x.Value;
                     // strItemData is replaced and not appended to, so text passed in by the caller
                     // is dropped when content.xml exists.
-                    strItemData = string.Join(Environment.NewLine, strConteList.Select(p => p.ToString()).ToArray());
+                    strItemData = string.Join(Environment.NewLine, paragraphs);
                     stream.Dispose();
                     xr2.Dispose();
 
@@ -962,15 +962,15 @@ namespace SharePointOTF
                             XmlTextReader xr2 = new XmlTextReader(stream);
                             xr2.DtdProcessing = DtdProcessing.Ignore;
 
-                            XDocument xlSharedString = XDocument.Load(xr2, LoadOptions.SetBaseUri);
-                            var ns = xlSharedString.Root.Name.Namespace;
+                            XDocument documentXml = XDocument.Load(xr2, LoadOptions.SetBaseUri);
+                            var ns = documentXml.Root.Name.Namespace;
 
                             // Each paragraph's Value joins all its runs with no spacing, so text
                             // split across runs is rebuilt as written. Paragraphs are separated by
                             // blank lines.
-                            IEnumerable<string> strConteList = from x in xlSharedString.Descendants(ns + "p")
+                            IEnumerable<string> paragraphs = from x in documentXml.Descendants(ns + "p")
                                                                select Environment.NewLine + x.Value;
-                            strItemData = string.Join(Environment.NewLine, strConteList.Select(p => p.ToString()).ToArray());
+                            strItemData = string.Join(Environment.NewLine, paragraphs);
                             stream.Dispose();
                             xr2.Dispose();
 
@@ -991,12 +991,12 @@ namespace SharePointOTF
                                     XmlTextReader xr2 = new XmlTextReader(stream);
                                     xr2.DtdProcessing = DtdProcessing.Ignore;
 
-                                    XDocument xlSharedString = XDocument.Load(xr2, LoadOptions.SetBaseUri);
-                                    var ns = xlSharedString.Root.Name.Namespace;
+                                    XDocument documentXml = XDocument.Load(xr2, LoadOptions.SetBaseUri);
+                                    var ns = documentXml.Root.Name.Namespace;
 
-                                    IEnumerable<string> strContedatas2 = from x in xlSharedString.Descendants(ns + "p")
+                                    IEnumerable<string> paragraphs = from x in documentXml.Descendants(ns + "p")
                                                                          select Environment.NewLine + x.Value;
-                                    strItemData = string.Join(Environment.NewLine, strContedatas2.Select(p => p.ToString()).ToArray());
+                                    strItemData = string.Join(Environment.NewLine, paragraphs);
                                     stream.Dispose();
                                     xr2.Dispose();
 
@@ -1073,12 +1073,12 @@ namespace SharePointOTF
                             XmlTextReader xr2 = new XmlTextReader(stream);
                             xr2.DtdProcessing = DtdProcessing.Ignore;
 
-                            XDocument xlSharedString = XDocument.Load(xr2, LoadOptions.SetBaseUri);
-                            var ns = xlSharedString.Root.Name.Namespace;
+                            XDocument documentXml = XDocument.Load(xr2, LoadOptions.SetBaseUri);
+                            var ns = documentXml.Root.Name.Namespace;
 
-                            IEnumerable<string> strConteList = from x in xlSharedString.Descendants(ns + "p")
+                            IEnumerable<string> paragraphs = from x in documentXml.Descendants(ns + "p")
                                                                select Environment.NewLine + x.Value;
-                            strItemData = string.Join(Environment.NewLine, strConteList.Select(p => p.ToString()).ToArray());
+                            strItemData = string.Join(Environment.NewLine, paragraphs);
                             stream.Dispose();
                             xr2.Dispose();
 
@@ -1096,12 +1096,12 @@ namespace SharePointOTF
                                     XmlTextReader xr2 = new XmlTextReader(stream);
                                     xr2.DtdProcessing = DtdProcessing.Ignore;
 
-                                    XDocument xlSharedString = XDocument.Load(xr2, LoadOptions.SetBaseUri);
-                                    var ns = xlSharedString.Root.Name.Namespace;
+                                    XDocument documentXml = XDocument.Load(xr2, LoadOptions.SetBaseUri);
+                                    var ns = documentXml.Root.Name.Namespace;
 
-                                    IEnumerable<string> strContedatas2 = from x in xlSharedString.Descendants(ns + "p")
+                                    IEnumerable<string> paragraphs = from x in documentXml.Descendants(ns + "p")
                                                                          select Environment.NewLine + x.Value;
-                                    strItemData = string.Join(Environment.NewLine, strContedatas2.Select(p => p.ToString()).ToArray());
+                                    strItemData = string.Join(Environment.NewLine, paragraphs);
                                     stream.Dispose();
                                     xr2.Dispose();
 
@@ -1177,14 +1177,14 @@ namespace SharePointOTF
                     using (XmlTextReader xr = new XmlTextReader(stream))
                     {
                         xr.DtdProcessing = DtdProcessing.Ignore;
-                        XDocument ss = XDocument.Load(xr, LoadOptions.SetBaseUri);
-                        var ns = ss.Root.Name.Namespace;
+                        XDocument sheetXml = XDocument.Load(xr, LoadOptions.SetBaseUri);
+                        var ns = sheetXml.Root.Name.Namespace;
 
-                        IEnumerable<string> strContentdatas2 = from x in ss.Descendants(ns + "v")
+                        IEnumerable<string> cellValues = from x in sheetXml.Descendants(ns + "v")
                                                                where x.Parent.Attribute("t") == null
                                                                select Environment.NewLine + x.Value;
 
-                        strfiledata = string.Join(Environment.NewLine, strContentdatas2.Select(p => p.ToString()).ToArray());
+                        strfiledata = string.Join(Environment.NewLine, cellValues);
 
                         if (stream != null)
                         {
@@ -1205,10 +1205,10 @@ namespace SharePointOTF
                         XDocument xlSharedString = XDocument.Load(xr2, LoadOptions.SetBaseUri);
                         var ns = xlSharedString.Root.Name.Namespace;
 
-                        IEnumerable<string> strContentdatas4 = from x in xlSharedString.Descendants(ns + "t")
+                        IEnumerable<string> sharedStrings = from x in xlSharedString.Descendants(ns + "t")
                                                                select Environment.NewLine + x.Value;
 
-                        strfiledata = string.Join(Environment.NewLine, strContentdatas4.Select(p => p.ToString()).ToArray());
+                        strfiledata = string.Join(Environment.NewLine, sharedStrings);
 
 
 
