@@ -129,11 +129,10 @@ namespace SharePointOTF
                                     if (OCRFileExtention.Contains(strItemExtention, StringComparer.OrdinalIgnoreCase))
                                     {
                                         ErrorDetail ObjErrorDetail = new ErrorDetail();
-                                        List<Stream> ImageStreamList = new List<Stream>();
                                         // Slide images are taken from MemoryStreamPart and not
                                         // from stream. stream has already been copied to disk and
                                         // sits at its end.
-                                        ImageStreamList = ObjOCR.GetImageFromSlides(MemoryStreamPart);
+                                        List<Stream> ImageStreamList = ObjOCR.GetImageFromSlides(MemoryStreamPart);
                                         foreach (Stream ObjImageStream in ImageStreamList)
                                         {
                                             bfstrItemData = bfstrItemData + System.Environment.NewLine + ObjOCR.OCRTesseract(ObjImageStream, ref ObjErrorDetail);
@@ -219,10 +218,9 @@ namespace SharePointOTF
                                         if (OCRFileExtention.Contains(strItemExtention, StringComparer.OrdinalIgnoreCase))
                                         {
                                             ErrorDetail ObjErrorDetail = new ErrorDetail();
-                                            List<Stream> ImageStreamList = new List<Stream>();
                                             // The image extractor gets the same buffer that was
                                             // filled for the text reader.
-                                            ImageStreamList = ObjOCR.GetImageFromPDF(mStream);
+                                            List<Stream> ImageStreamList = ObjOCR.GetImageFromPDF(mStream);
                                             foreach (Stream ObjImageStream in ImageStreamList)
                                             {
                                                 strOCRValue = strOCRValue + System.Environment.NewLine + ObjOCR.OCRTesseract(ObjImageStream, ref ObjErrorDetail);
@@ -356,11 +354,10 @@ namespace SharePointOTF
                                         ErrorDetail ObjErrorDetail = new ErrorDetail();
                                         if (OCRFileExtention.Contains(strItemExtention, StringComparer.OrdinalIgnoreCase))
                                         {
-                                            List<Stream> ImageStreamList = new List<Stream>();
                                             // Word images come from MemoryStreamPart, which this
                                             // branch then closes. The caller must pass a separate
                                             // stream here, not the one already read above.
-                                            ImageStreamList = ObjOCR.GetImageFromWords(MemoryStreamPart);
+                                            List<Stream> ImageStreamList = ObjOCR.GetImageFromWords(MemoryStreamPart);
                                             foreach (Stream ObjImageStream in ImageStreamList)
                                             {
                                                 bfstrItemData = bfstrItemData + System.Environment.NewLine + ObjOCR.OCRTesseract(ObjImageStream, ref ObjErrorDetail);
@@ -391,7 +388,7 @@ namespace SharePointOTF
                             catch (Exception ex)
                             {
                                 ObjErrorDetails.bIsSuccess = false;
-                                ObjErrorDetails.strErrorMessage = ex.Message.ToString();
+                                ObjErrorDetails.strErrorMessage = ex.Message;
                             }
                         }
                     }
@@ -411,7 +408,7 @@ namespace SharePointOTF
                         catch (Exception ex)
                         {
                             ObjErrorDetails.bIsSuccess = false;
-                            ObjErrorDetails.strErrorMessage = ex.Message.ToString();
+                            ObjErrorDetails.strErrorMessage = ex.Message;
                         }
                 }
             }
@@ -428,7 +425,6 @@ namespace SharePointOTF
         public void ParseNoteFile(Stream stream, ref string strItemData, ref SPErrorDetail ObjErrorDetails, string FileExtention, string ItemData, System.IO.MemoryStream Ms)
         {
             string strOCRValue = string.Empty;
-            string strValue = string.Empty;
             string strAttachment = string.Empty;
             string strValue2 = string.Empty;
             System.IO.MemoryStream MemoryStream = new System.IO.MemoryStream();
@@ -464,8 +460,7 @@ namespace SharePointOTF
                 ErrorDetail ObjErrorDetail = new ErrorDetail();
                 if (OCRFileExtention.Contains(FileExtention, StringComparer.OrdinalIgnoreCase))
                 {
-                    List<Stream> ImageStreamList = new List<Stream>();
-                    ImageStreamList = ObjOCR.GetImageFromNote(Ms);
+                    List<Stream> ImageStreamList = ObjOCR.GetImageFromNote(Ms);
                     foreach (Stream ObjImageStream in ImageStreamList)
                     {
                         strOCRValue = strOCRValue + System.Environment.NewLine + ObjOCR.OCRTesseract(ObjImageStream, ref ObjErrorDetail);
@@ -592,10 +587,9 @@ namespace SharePointOTF
                         // .xlsx and .xlsm are both listed.
                         if (OCRFileExtention.Contains(FileExtention, StringComparer.OrdinalIgnoreCase))
                         {
-                            List<Stream> ImageStreamList = new List<Stream>();
                             // Cell images come from MemoryStreamPart. stream is a zip that has
                             // already been consumed and disposed.
-                            ImageStreamList = ObjOCR.GetImageFromCells(MemoryStreamPart);
+                            List<Stream> ImageStreamList = ObjOCR.GetImageFromCells(MemoryStreamPart);
                             foreach (Stream ObjImageStream in ImageStreamList)
                             {
                                 strOCRValue = strOCRValue + System.Environment.NewLine + ObjOCR.OCRTesseract(ObjImageStream, ref ObjErrorDetail);
@@ -696,10 +690,9 @@ namespace SharePointOTF
                         ErrorDetail ObjErrorDetail = new ErrorDetail();
                         if (OCRFileExtention.Contains(FileExtention, StringComparer.OrdinalIgnoreCase))
                         {
-                            List<Stream> ImageStreamList = new List<Stream>();
                             // Here the images are read from the package stream itself and not from
                             // a separate copy.
-                            ImageStreamList = ObjOCR.GetImageFromCells(stream);
+                            List<Stream> ImageStreamList = ObjOCR.GetImageFromCells(stream);
                             foreach (Stream ObjImageStream in ImageStreamList)
                             {
                                 strOCRValue = strOCRValue + System.Environment.NewLine + ObjOCR.OCRTesseract(ObjImageStream, ref ObjErrorDetail);
@@ -741,10 +734,7 @@ namespace SharePointOTF
         /// </summary>
         public void ParsePPT(Stream stream, ref string strItemData, ref SPErrorDetail ObjErrorDetails, string FileExtention, string ItemPath, System.IO.MemoryStream MemoryStreamPart)
         {
-            int i = 0;
             string strOCRValue = string.Empty;
-            System.IO.MemoryStream MemoryStream = new System.IO.MemoryStream();
-            StringBuilder FilePathStart = new StringBuilder();
             try
             {
 
@@ -754,13 +744,11 @@ namespace SharePointOTF
                 var entries = from e in zipArchive.Entries where e.FullName.Contains("ppt/slides") && e.FullName.EndsWith(".xml") select e;
                 foreach (var entry in entries)
                 {
-                    i++;
                     Stream stream2 = entry.Open();
                     XmlTextReader xr2 = new XmlTextReader(stream2);
                     xr2.DtdProcessing = DtdProcessing.Ignore;
                     XDocument slideXml = XDocument.Load(xr2, LoadOptions.SetBaseUri);
 
-                    string xmlContent = slideXml.Root.Value;
                     // Slide text runs are a:t elements in the DrawingML namespace and not in the
                     // slide's root namespace, so the namespace is set explicitly.
                     XNamespace xmlns = @"http://schemas.openxmlformats.org/drawingml/2006/main";
@@ -785,8 +773,7 @@ namespace SharePointOTF
                     // for either.
                     if (OCRFileExtention.Contains(FileExtention, StringComparer.OrdinalIgnoreCase))
                     {
-                        List<Stream> ImageStreamList = new List<Stream>();
-                        ImageStreamList = ObjOCR.GetImageFromSlides(MemoryStreamPart);
+                        List<Stream> ImageStreamList = ObjOCR.GetImageFromSlides(MemoryStreamPart);
                         foreach (Stream ObjImageStream in ImageStreamList)
                         {
                             strOCRValue = strOCRValue + System.Environment.NewLine + ObjOCR.OCRTesseract(ObjImageStream, ref ObjErrorDetail);
@@ -811,9 +798,6 @@ namespace SharePointOTF
                 }
 
                 strItemData = strItemData + System.Environment.NewLine + strOCRValue;
-                MemoryStream.Dispose();
-                FilePathStart.Clear();
-                FilePathStart = null;
                 // The archive is disposed only on success. An exception in the loop leaves it to
                 // the collector below.
                 zipArchive.Dispose();
@@ -865,8 +849,7 @@ namespace SharePointOTF
                     ErrorDetail ObjErrorDetail = new ErrorDetail();
                     if (OCRFileExtention.Contains(FileExtention, StringComparer.OrdinalIgnoreCase))
                     {
-                        List<Stream> ImageStreamList = new List<Stream>();
-                        ImageStreamList = ObjOCR.GetImageFromWords(MemoryStreamPart);
+                        List<Stream> ImageStreamList = ObjOCR.GetImageFromWords(MemoryStreamPart);
                         foreach (Stream ObjImageStream in ImageStreamList)
                         {
                             strOCRValue = strOCRValue + System.Environment.NewLine + ObjOCR.OCRTesseract(ObjImageStream, ref ObjErrorDetail);
@@ -1014,10 +997,9 @@ namespace SharePointOTF
                             ErrorDetail ObjErrorDetail = new ErrorDetail();
                             if (OCRFileExtention.Contains(FileExtention, StringComparer.OrdinalIgnoreCase))
                             {
-                                List<Stream> ImageStreamList = new List<Stream>();
                                 // Images come from MemoryStreamPart, which is closed right after
                                 // and only inside the OCR-extension check.
-                                ImageStreamList = ObjOCR.GetImageFromWords(MemoryStreamPart);
+                                List<Stream> ImageStreamList = ObjOCR.GetImageFromWords(MemoryStreamPart);
                                 foreach (Stream ObjImageStream in ImageStreamList)
                                 {
                                     strOCRValue = strOCRValue + System.Environment.NewLine + ObjOCR.OCRTesseract(ObjImageStream, ref ObjErrorDetail);
@@ -1119,8 +1101,7 @@ namespace SharePointOTF
                             ErrorDetail ObjErrorDetail = new ErrorDetail();
                             if (OCRFileExtention.Contains(FileExtention, StringComparer.OrdinalIgnoreCase))
                             {
-                                List<Stream> ImageStreamList = new List<Stream>();
-                                ImageStreamList = ObjOCR.GetImageFromWords(stream);
+                                List<Stream> ImageStreamList = ObjOCR.GetImageFromWords(stream);
                                 foreach (Stream ObjImageStream in ImageStreamList)
                                 {
                                     strOCRValue = strOCRValue + System.Environment.NewLine + ObjOCR.OCRTesseract(ObjImageStream, ref ObjErrorDetail);
@@ -1403,7 +1384,7 @@ namespace SharePointOTF
                 ImageFileExtention.Add(".apng");
                 ImageFileExtention.Add(".cur");
             }
-            catch (Exception ex)
+            catch (Exception)
             {
 
             }
@@ -1471,7 +1452,7 @@ namespace SharePointOTF
                 OCRFileExtention.Add(".wpd");
                 OCRFileExtention.Add(".one");
             }
-            catch (Exception ex)
+            catch (Exception)
             {
 
             }
