@@ -120,7 +120,7 @@ namespace SharePointOTF
                                 // was saved first. Read errors come back in ErrorMessage and not
                                 // as exceptions.
                                 strItemData = ObjddcRead.ReadFileByIFilter(FullFileName, ref ErrorMessage);
-                                string bfstrItemData = string.Empty;
+                                string strOCRValue = string.Empty;
 
                                 if (m_bOCREnable)
                                 {
@@ -135,7 +135,7 @@ namespace SharePointOTF
                                         List<Stream> ImageStreamList = ObjOCR.GetImageFromSlides(MemoryStreamPart);
                                         foreach (Stream ObjImageStream in ImageStreamList)
                                         {
-                                            bfstrItemData = bfstrItemData + System.Environment.NewLine + ObjOCR.OCRTesseract(ObjImageStream, ref ObjErrorDetail);
+                                            strOCRValue = strOCRValue + System.Environment.NewLine + ObjOCR.OCRTesseract(ObjImageStream, ref ObjErrorDetail);
                                         }
 
                                         if (!ObjErrorDetail.bIsSuccess)
@@ -161,9 +161,9 @@ namespace SharePointOTF
                                 }
 
                                 // OCR text is appended after the IFilter text with a line break in
-                                // between. With OCR off, bfstrItemData is empty and the result
+                                // between. With OCR off, strOCRValue is empty and the result
                                 // just gains a trailing newline.
-                                strItemData = strItemData + System.Environment.NewLine + bfstrItemData;
+                                strItemData = strItemData + System.Environment.NewLine + strOCRValue;
                                 // An IFilter error is applied after the OCR step, so it overrides
                                 // both an OCR message and the partial-classification text set
                                 // above.
@@ -193,7 +193,7 @@ namespace SharePointOTF
                         {
                             try
                             {
-                                string strBasicValue = "";
+                                string ErrorMessage = "";
                                 string strOCRValue = "";
                                 using (MemoryStream mStream = new MemoryStream())
                                 {
@@ -201,14 +201,14 @@ namespace SharePointOTF
                                     // a byte array. The same buffer is then handed to the image
                                     // extractor, so the source stream is read only once.
                                     stream.CopyTo(mStream);
-                                    ObjScanPDF.GetTextFromPDF(mStream.ToArray(), ref strItemData, ref strBasicValue, true);
-                                    // A non-empty strBasicValue is how GetTextFromPDF signals a
+                                    ObjScanPDF.GetTextFromPDF(mStream.ToArray(), ref strItemData, ref ErrorMessage, true);
+                                    // A non-empty ErrorMessage is how GetTextFromPDF signals a
                                     // problem. Its text becomes the error message, even if some
                                     // text was still returned.
-                                    if (!string.IsNullOrEmpty(strBasicValue))
+                                    if (!string.IsNullOrEmpty(ErrorMessage))
                                     {
                                         ObjErrorDetails.bIsSuccess = false;
-                                        ObjErrorDetails.strErrorMessage = strBasicValue;
+                                        ObjErrorDetails.strErrorMessage = ErrorMessage;
                                     }
                                     if (m_bOCREnable)
                                     {
@@ -345,7 +345,7 @@ namespace SharePointOTF
                                     StreamReader reader = new StreamReader(stream);
                                     strItemData = reader.ReadToEnd();
 
-                                    string bfstrItemData = string.Empty;
+                                    string strOCRValue = string.Empty;
                                     // The input stream is disposed here, so the caller's stream is
                                     // unusable after a .doc item.
                                     stream.Dispose();
@@ -360,7 +360,7 @@ namespace SharePointOTF
                                             List<Stream> ImageStreamList = ObjOCR.GetImageFromWords(MemoryStreamPart);
                                             foreach (Stream ObjImageStream in ImageStreamList)
                                             {
-                                                bfstrItemData = bfstrItemData + System.Environment.NewLine + ObjOCR.OCRTesseract(ObjImageStream, ref ObjErrorDetail);
+                                                strOCRValue = strOCRValue + System.Environment.NewLine + ObjOCR.OCRTesseract(ObjImageStream, ref ObjErrorDetail);
                                             }
                                             ImageStreamList = null;
                                             if (!ObjErrorDetail.bIsSuccess)
@@ -381,7 +381,7 @@ namespace SharePointOTF
                                             ObjErrorDetails.strErrorMessage = "One or more content failed, File is partially classified.";
                                         }
                                     }
-                                    strItemData = strItemData + System.Environment.NewLine + bfstrItemData;
+                                    strItemData = strItemData + System.Environment.NewLine + strOCRValue;
                                 }
 
                             }
@@ -422,33 +422,34 @@ namespace SharePointOTF
             GC.Collect();
         }
 
-        public void ParseNoteFile(Stream stream, ref string strItemData, ref SPErrorDetail ObjErrorDetails, string FileExtention, string ItemData, System.IO.MemoryStream Ms)
+        public void ParseNoteFile(Stream stream, ref string strItemData, ref SPErrorDetail ObjErrorDetails, string FileExtention, string ItemPath, System.IO.MemoryStream MemoryStreamPart)
         {
             string strOCRValue = string.Empty;
             string strAttachment = string.Empty;
-            string strValue2 = string.Empty;
-            System.IO.MemoryStream MemoryStream = new System.IO.MemoryStream();
-            stream.CopyTo(MemoryStream);
+            string strAttachmentText = string.Empty;
+            System.IO.MemoryStream noteCopy = new System.IO.MemoryStream();
+            stream.CopyTo(noteCopy);
             // The note is copied into a memory buffer before loading, so Aspose.Note gets a
             // seekable stream whatever the source stream supports.
-            Aspose.Note.Document one = new Aspose.Note.Document(MemoryStream);
-            strItemData = one.GetText();
+            Aspose.Note.Document noteDocument = new Aspose.Note.Document(noteCopy);
+            strItemData = noteDocument.GetText();
             // Files attached inside the notebook are extracted one by one and sent back through
             // GetItemContentSP by their own extension, with a copy of their own bytes for OCR. A
             // nested notebook recurses the same way.
-            var files = one.GetChildNodes<Aspose.Note.AttachedFile>();
+            var files = noteDocument.GetChildNodes<Aspose.Note.AttachedFile>();
 
             if (files.Count > 0)
             {
                 foreach (var afile in files)
                 {
-                    using (System.IO.Stream Ss = new System.IO.MemoryStream(afile.Bytes))
+                    using (System.IO.Stream attachmentStream = new System.IO.MemoryStream(afile.Bytes))
                     {
-                        // Each attachment starts from an empty strValue2, because some parsers
-                        // append to it. Its value is added to strAttachment after every attachment.
-                        strValue2 = string.Empty;
-                        GetItemContentSP(afile.Extension, Ss, ref ObjErrorDetails, ref strValue2, ItemData, new System.IO.MemoryStream(afile.Bytes), m_bOCREnable);
-                        strAttachment = strAttachment + "\n\n" + strValue2;
+                        // Each attachment starts from an empty strAttachmentText, because some
+                        // parsers append to it. Its value is added to strAttachment after every
+                        // attachment.
+                        strAttachmentText = string.Empty;
+                        GetItemContentSP(afile.Extension, attachmentStream, ref ObjErrorDetails, ref strAttachmentText, ItemPath, new System.IO.MemoryStream(afile.Bytes), m_bOCREnable);
+                        strAttachment = strAttachment + "\n\n" + strAttachmentText;
                     }
                 }
                 // Attachment text goes after the notebook's own text, and each block is preceded
@@ -460,7 +461,7 @@ namespace SharePointOTF
                 ErrorDetail ObjErrorDetail = new ErrorDetail();
                 if (OCRFileExtention.Contains(FileExtention, StringComparer.OrdinalIgnoreCase))
                 {
-                    List<Stream> ImageStreamList = ObjOCR.GetImageFromNote(Ms);
+                    List<Stream> ImageStreamList = ObjOCR.GetImageFromNote(MemoryStreamPart);
                     foreach (Stream ObjImageStream in ImageStreamList)
                     {
                         strOCRValue = strOCRValue + System.Environment.NewLine + ObjOCR.OCRTesseract(ObjImageStream, ref ObjErrorDetail);
@@ -477,20 +478,20 @@ namespace SharePointOTF
                     ObjErrorDetails.strErrorMessage = "One or more content failed, File is partially classified.";
                 }
             }
-            // Ms is closed here no matter whether OCR ran, so it must not be used by the caller
-            // afterwards.
-            if (Ms != null)
+            // MemoryStreamPart is closed here no matter whether OCR ran, so it must not be used by
+            // the caller afterwards.
+            if (MemoryStreamPart != null)
             {
-                Ms.Close();
-                Ms.Dispose();
+                MemoryStreamPart.Close();
+                MemoryStreamPart.Dispose();
             }
             strItemData = strItemData + System.Environment.NewLine + strOCRValue;
             // Both the caller's stream and the local copy are released here, so a .one item leaves
             // the input stream closed.
             stream.Close();
             stream.Dispose();
-            MemoryStream.Close();
-            MemoryStream.Dispose();
+            noteCopy.Close();
+            noteCopy.Dispose();
             System.GC.Collect();
         }
 
@@ -1262,12 +1263,12 @@ namespace SharePointOTF
                 string trimmedPath = executablePath.TrimEnd('\\');
 
                 string callingPath = ((trimmedPath.EndsWith("\\")) ? trimmedPath : trimmedPath + "\\");
-                DirectoryInfo Store = Directory.GetParent(callingPath);
-                // Store.Parent is the folder one level above the GetParent result. With the
+                DirectoryInfo parentDir = Directory.GetParent(callingPath);
+                // parentDir.Parent is the folder one level above the GetParent result. With the
                 // trailing separator added above, that is the executable's own folder.
-                var strFolderName = Store.Parent.FullName;
+                var parentDirPath = parentDir.Parent.FullName;
 
-                return strFolderName;
+                return parentDirPath;
 
             }
         }
