@@ -1228,24 +1228,17 @@ namespace SharePointOTF
             // Creates the target folder on first use and writes the stream from its current
             // position to the end. Callers rewind the stream first when it may already have been
             // read.
-            try
+            DirectoryInfo info = new DirectoryInfo(filePath);
+            if (!info.Exists)
             {
-                DirectoryInfo info = new DirectoryInfo(filePath);
-                if (!info.Exists)
-                {
-                    info.Create();
-                }
-                string path = Path.Combine(filePath, fileName);
-                // FileMode.Create truncates a file of the same name, so a repeated name overwrites
-                // the earlier copy.
-                using (FileStream outputFileStream = new FileStream(path, FileMode.Create))
-                {
-                    inputStream.CopyTo(outputFileStream);
-                }
+                info.Create();
             }
-            catch (Exception)
+            string path = Path.Combine(filePath, fileName);
+            // FileMode.Create truncates a file of the same name, so a repeated name overwrites
+            // the earlier copy.
+            using (FileStream outputFileStream = new FileStream(path, FileMode.Create))
             {
-                throw;
+                inputStream.CopyTo(outputFileStream);
             }
             System.GC.Collect();
         }
